@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class BaseUI : MonoBehaviour
+{
+
+    /// <summary>
+    /// Subclasses override this and call base.Awake() so the base setup still runs.
+    /// </summary>
+    protected virtual void Awake()
+    {
+    }
+
+}

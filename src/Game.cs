@@ -1,0 +1,96 @@
+using UnityEngine;
+
+public class Game : MonoBehaviour
+{
+    [SerializeField] private SpaceStateController starmap;
+    [SerializeField] private SpaceStateController system;
+    [SerializeField] private SpaceStateController localSpace;
+    [SerializeField] private SpaceStateController planetSpace;
+    [SerializeField] private SpaceStateController battleSpace;
+
+    private static Game instance = null;
+
+    private SpaceStateController currentStateObject = null;
+
+    private int currentState = 1;  // set to not 0, to call enter event in setstate fucntion
+
+
+    private void Start()
+    {
+        instance = this;
+
+        starmap.SetActive(false);
+        system.SetActive(false);
+        localSpace.SetActive(false);
+        planetSpace.SetActive(false);
+        battleSpace.SetActive(false);
+
+        if (Player.info == null)
+            Player.Load("/player.xml");
+
+        // Default 0 enters the starmap; this relies on currentState starting at 1.
+        SetState();
+
+        BaseUI.Show<StarMapUI>();
+    }
+
+    private void Update()
+    {
+        if (Input.GetKeyDown(KeyCode.Escape))
+            Application.Quit();
+    }
+
+    /// <summary>
+    /// Static entry point; calls made before Start has set the instance are ignored.
+    /// </summary>
+    public static void SetGameState(int state = 0)
+    {
+        if (instance != null)
+            instance.SetState(state);
+    }
+
+    private void SetState(int state = 0)
+    {
+        if (state == currentState)
+            return;
+
+        // Relative size assumed for the previous state when none is active yet.
+        int lastStateRelativeSize = 100;
+
+        if (currentStateObject != null)
+        {
+            lastStateRelativeSize = currentStateObject.relativeSize;
+            currentStateObject.SetActive(false);
+        }
+
+        // A value outside 0 to 4 keeps the controller that was just hidden, and it is shown again.
+        switch (state)
+        {
+            case 0:
+                currentStateObject = starmap;
+                break;
+            case 1:
+                currentStateObject = system;
+                break;
+            case 2:
+                currentStateObject = localSpace;
+                break;
+            case 3:
+                currentStateObject = planetSpace;
+                break;
+            case 4:
+                currentStateObject = battleSpace;
+                break;
+        }
+
+        currentState = state;
+
+        if (currentStateObject != null)
+        {
+            currentStateObject.SetActive(true);
+            // fromBigger is true when coming from a larger-scale state, e.g. relativeSize 100 to
+            // 10.
+            currentStateObject.OnStateShow(lastStateRelativeSize > currentStateObject.relativeSize);
+        }
+    }
+}
