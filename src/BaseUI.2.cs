@@ -9,7 +9,7 @@ using System;
 /// instance. displayedUIStack holds the screens shown, in order, with the index matching the
 /// sibling order under the canvas.
 /// </summary>
-public class BaseUI : MonoBehaviour
+public partial class BaseUI : MonoBehaviour
 {
 	public const string pathToUIPrefabs = "UI/";
 	private static Dictionary<Type, BaseUI> registeredUI = new Dictionary<Type, BaseUI>();
@@ -334,11 +334,6 @@ public class BaseUI : MonoBehaviour
 			}
 		}
 		isInitialComponentRegistered = true;
-	}
-
-	protected virtual void Awake()
-	{
-
 	}
 
 	void Start()

@@ -1,6 +1,8 @@
 using UnityEngine;
 
-public class BaseUI : MonoBehaviour
+public delegate void OnUIFinishLoading();
+
+public partial class BaseUI : MonoBehaviour
 {
 
     /// <summary>

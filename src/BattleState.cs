@@ -21,7 +21,7 @@ public class BattleState : SpaceStateController
         // The battle is built only after the UI has loaded; Init needs the instance set in Awake.
         BaseUI.AsyncShowWithLoaderUI<BattleUI, LoaderUI>(0, () =>
         {
-            Game.SetGameState(GameState.BATTLE);
+            Game.SetGameState(Game.State.Battle);
 
             instance.Init();
         });

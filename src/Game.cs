@@ -8,6 +8,14 @@ public class Game : MonoBehaviour
     [SerializeField] private SpaceStateController planetSpace;
     [SerializeField] private SpaceStateController battleSpace;
 
+    /// <summary>
+    /// State numbers for SetGameState, in the order of SetState's switch.
+    /// </summary>
+    public static class State
+    {
+        public const int StarMap = 0, StarSystem = 1, ShipDetails = 2, PlanetarScene = 3, Battle = 4;
+    }
+
     private static Game instance = null;
 
     private SpaceStateController currentStateObject = null;

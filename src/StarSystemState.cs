@@ -31,7 +31,7 @@ public class StarSystemState : SpaceStateController
         MoveShipToSpaceObject(Player.info.currentObjectId, false);
     }
 
-    static StarMap.StarSystem currentSystem = null;
+    StarMap.StarSystem currentSystem = null;
 
     void Regenerate(StarMap.StarSystem system)
     {

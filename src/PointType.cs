@@ -1,0 +1,1 @@
+public enum PointType { resoursePoint, biologycalPoint, artificalPoint, energyPoint, activePoint }

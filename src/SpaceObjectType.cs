@@ -1,0 +1,1 @@
+public enum SpaceObjectType { star, planet, gasGiant }
