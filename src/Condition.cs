@@ -7,6 +7,7 @@ using UnityEngine;
 public class Condition
 {
     [Serializable]
+    [XmlType("ConditionType")]
     public enum Type
     {
         [XmlEnum("equal")] Equal,

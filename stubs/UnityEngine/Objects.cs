@@ -60,14 +60,14 @@ namespace UnityEngine
 
         public GameObject() : this("New Game Object") { }
 
-        public GameObject(string name, params Type[] components) : this(name, components.Contains(typeof(RectTransform)) ? typeof(RectTransform) : typeof(Transform))
+        public GameObject(string name, params Type[] components) : this(components.Contains(typeof(RectTransform)) ? typeof(RectTransform) : typeof(Transform), name)
         {
             foreach (var type in components)
                 if (!typeof(Transform).IsAssignableFrom(type))
                     AddComponent(type);
         }
 
-        internal GameObject(string name, Type transformType)
+        internal GameObject(Type transformType, string name)
         {
             this.name = name;
             isAsset = Runtime.buildingAssets;

@@ -5,6 +5,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
+
+// The tests read what is kept as data (line positions, texture bytes) to check the game's work.
+[assembly: InternalsVisibleTo("Tests")]
 
 namespace UnityEngine
 {
@@ -126,7 +130,7 @@ namespace UnityEngine
 
         static GameObject CopyTree(GameObject source, Dictionary<Object, Object> map)
         {
-            var copy = new GameObject(source.name, source.transform.GetType());
+            var copy = new GameObject(source.transform.GetType(), source.name);
             copy.active = source.active;
             map[source] = copy;
             map[source.transform] = copy.transform;
