@@ -56,7 +56,6 @@ namespace UnityEngine
         internal bool keepOnLoad;
 
         public Transform transform { get; private set; }
-        public GameObject gameObject { get { return this; } }
 
         public GameObject() : this("New Game Object") { }
 

@@ -67,9 +67,10 @@ namespace UnityEngine
 
     public class Material : Object
     {
+        internal Shader shader;
+
         public Material(Shader shader) { this.shader = shader; }
 
-        public Shader shader { get; set; }
         public Texture mainTexture { get; set; }
     }
 
