@@ -149,9 +149,9 @@ static class Program
     /// <summary>
     /// Where the camera shows position, when it lies on the screen in front of it.
     /// </summary>
-    static bool OnScreen(Camera camera, Vector3 position, out string point)
+    static bool OnScreen(Camera camera, Vector3 position, out string point, out Vector3 screen)
     {
-        var screen = camera.WorldToScreenPoint(position);
+        screen = camera.WorldToScreenPoint(position);
         point = Math.Round(screen.x) + " " + Math.Round(screen.y);
         return screen.z > 0 && screen.x >= 0 && screen.x <= Screen.width && screen.y >= 0 && screen.y <= Screen.height;
     }
@@ -177,19 +177,20 @@ static class Program
         if (camera == null)
             return;
         string point;
+        Vector3 screenPoint;
         foreach (var collider in UnityEngine.Object.FindObjectsOfType<Collider>().Where(c => c.enabled))
         {
             // Seen when a click on its point reaches it first.
             RaycastHit hit;
-            if (OnScreen(camera, collider.transform.position, out point)
-                && Physics.Raycast(camera.ScreenPointToRay(camera.WorldToScreenPoint(collider.transform.position)), out hit, 1000) && hit.collider == collider)
+            if (OnScreen(camera, collider.transform.position, out point, out screenPoint)
+                && Physics.Raycast(camera.ScreenPointToRay(screenPoint), out hit, 1000) && hit.collider == collider)
                 Console.WriteLine("object " + point + " " + Path(collider.transform));
         }
         foreach (var sprite in UnityEngine.Object.FindObjectsOfType<SpriteRenderer>().Where(s => s.enabled && Scaled(s.transform)))
-            if (OnScreen(camera, sprite.transform.position, out point))
+            if (OnScreen(camera, sprite.transform.position, out point, out screenPoint))
                 Console.WriteLine("sprite " + point + " " + Format(sprite.color.r) + " " + Format(sprite.color.g) + " " + Format(sprite.color.b) + " " + Path(sprite.transform));
         foreach (var label in UnityEngine.Object.FindObjectsOfType<TextMesh>())
-            if (OnScreen(camera, label.transform.position, out point))
+            if (OnScreen(camera, label.transform.position, out point, out screenPoint))
                 Console.WriteLine("label " + point + " \"" + label.text + "\"");
     }
 }

@@ -177,7 +177,7 @@ namespace UnityEngine
 
         static IEnumerable<Camera> Active()
         {
-            return Runtime.sceneObjects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<Camera>()).Where(c => c.enabled);
+            return FindObjectsOfType<Camera>().Where(c => c.enabled);
         }
 
         public static Camera main { get { return Active().FirstOrDefault(); } }
@@ -225,25 +225,22 @@ namespace UnityEngine
         {
             hitInfo = new RaycastHit();
             bool found = false;
-            foreach (var gameObject in Runtime.sceneObjects.Where(o => o.activeInHierarchy).ToArray())
+            foreach (var sphere in Object.FindObjectsOfType<SphereCollider>())
             {
-                foreach (var sphere in gameObject.components.OfType<SphereCollider>())
-                {
-                    if (!sphere.enabled)
-                        continue;
-                    var offset = ray.origin - sphere.transform.position;
-                    float b = Vector3.Dot(offset, ray.direction);
-                    float discriminant = b * b - (offset.sqrMagnitude - sphere.radius * sphere.radius);
-                    if (discriminant < 0)
-                        continue;
-                    float distance = -b - Mathf.Sqrt(discriminant);
-                    if (distance < 0)
-                        distance = -b + Mathf.Sqrt(discriminant);
-                    if (distance < 0 || distance > maxDistance || (found && distance >= hitInfo.distance))
-                        continue;
-                    found = true;
-                    hitInfo = new RaycastHit() { collider = sphere, point = ray.origin + ray.direction * distance, distance = distance };
-                }
+                if (!sphere.enabled)
+                    continue;
+                var offset = ray.origin - sphere.transform.position;
+                float b = Vector3.Dot(offset, ray.direction);
+                float discriminant = b * b - (offset.sqrMagnitude - sphere.radius * sphere.radius);
+                if (discriminant < 0)
+                    continue;
+                float distance = -b - Mathf.Sqrt(discriminant);
+                if (distance < 0)
+                    distance = -b + Mathf.Sqrt(discriminant);
+                if (distance < 0 || distance > maxDistance || (found && distance >= hitInfo.distance))
+                    continue;
+                found = true;
+                hitInfo = new RaycastHit() { collider = sphere, point = ray.origin + ray.direction * distance, distance = distance };
             }
             return found;
         }

@@ -262,7 +262,7 @@ namespace UnityEngine
                 request.isDone = true;
             resourceRequests.Clear();
 
-            foreach (var behaviour in Behaviours())
+            foreach (var behaviour in Object.FindObjectsOfType<Behaviour>())
             {
                 if (!behaviour.started && behaviour.awoken && behaviour.enabled && behaviour.gameObject.activeInHierarchy && !behaviour.destroyed)
                 {
@@ -270,7 +270,7 @@ namespace UnityEngine
                     Send(behaviour, "Start");
                 }
             }
-            foreach (var behaviour in Behaviours())
+            foreach (var behaviour in Object.FindObjectsOfType<Behaviour>())
                 if (behaviour.started && behaviour.enabled && behaviour.gameObject.activeInHierarchy && !behaviour.destroyed)
                     Send(behaviour, "Update");
 
@@ -309,15 +309,6 @@ namespace UnityEngine
                 destroyQueue.Remove(due);
                 DestroyNow(due.Key);
             }
-        }
-
-        static List<Behaviour> Behaviours()
-        {
-            var behaviours = new List<Behaviour>();
-            foreach (var gameObject in sceneObjects.ToArray())
-                if (gameObject.activeInHierarchy)
-                    behaviours.AddRange(gameObject.components.OfType<Behaviour>());
-            return behaviours;
         }
     }
 }
