@@ -27,6 +27,7 @@ public class OrbitalLine : MonoBehaviour
         orbita.lineMaterial = material;
         orbita.radius = radius;
         orbita.startAngle = startAngle;
+        orbita.selfTransform.eulerAngles = new Vector3(0.0f, startAngle, 0.0f);
         return orbita;
     }
 

@@ -37,7 +37,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J3_ContinueBringsBackTheSavedStar()
+    public void J3_ContinueBringsBackTheSavedStarAndPlanet()
     {
         var data = Host.NewDataFolder();
         var jumped = Host.LastLook(Host.Play(2, "press StartNewGame;wait 3;click 858 552;wait 0.5;press StartHyperJump;wait 3;look", data));
@@ -48,6 +48,17 @@ public class JobTests
         var after = Host.Objects(continued, "Star(Clone)").Select(Host.Point).ToArray();
         Assert.Equal(before.Length, after.Length);
         Assert.All(before.Zip(after), pair => Assert.True((pair.First - pair.Second).magnitude < 3));
+
+        // Saved on a planet: the system shows the ship above that planet, and the camera on it.
+        var landed = Host.NewDataFolder();
+        Host.Play(3, Host.Land + ";press StarSystem;wait 3", landed);
+        var id = (int)XElement.Load(Path.Combine(landed, "player.xml")).Attribute("objId");
+        var planet = XElement.Load(Path.Combine(landed, "map.xml")).Descendants("s").First().Descendants("o").ElementAt(id).Attribute("n").Value;
+        var system = Host.LastLook(Host.Play(3, "press ContinueGame;wait 3;press ShowStarSystem;wait 3;look", landed));
+        var at = Host.Point(Host.Objects(system, "StarSystem/" + planet + "/").Single());
+        var ship = Host.Point(string.Join(" ", system.Single(l => l.EndsWith("StarSystem/ShipMarker")).Split(' ').Skip(1).Take(2)));
+        Assert.True((at - new Vector2(640, 360)).magnitude < 3);
+        Assert.True(Math.Abs(ship.x - at.x) < 3 && ship.y - at.y > 0 && ship.y - at.y < 20);
     }
 
     [Fact]
