@@ -155,6 +155,24 @@ namespace UnityEngine
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 
         /// <summary>
+        /// Blends the two keys around time, the keys sorted by time; before the first key or after
+        /// the last, that key; with no keys, none.
+        /// </summary>
+        internal static T Piecewise<T>(int count, Func<int, float> timeOf, Func<int, T> valueOf, Func<T, T, float, T> lerp, float time, T none)
+        {
+            if (count == 0)
+                return none;
+            if (time <= timeOf(0))
+                return valueOf(0);
+            for (int i = 1; i < count; i++)
+            {
+                if (time <= timeOf(i))
+                    return lerp(valueOf(i - 1), valueOf(i), (time - timeOf(i - 1)) / (timeOf(i) - timeOf(i - 1)));
+            }
+            return valueOf(count - 1);
+        }
+
+        /// <summary>
         /// Wraps t into [0, length).
         /// </summary>
         public static float Repeat(float t, float length)
@@ -293,28 +311,11 @@ namespace UnityEngine
             Array.Sort(alphas, (a, b) => a.time.CompareTo(b.time));
         }
 
-        /// <summary>
-        /// Blends the two keys around time; before the first key or after the last, that key.
-        /// </summary>
         public Color Evaluate(float time)
         {
-            var color = Blend(colors.Length, i => colors[i].time, i => colors[i].color, time);
-            color.a = Blend(alphas.Length, i => alphas[i].time, i => new Color(alphas[i].alpha, 0, 0, 0), time).r;
+            var color = Mathf.Piecewise(colors.Length, i => colors[i].time, i => colors[i].color, Color.Lerp, time, Color.white);
+            color.a = Mathf.Piecewise(alphas.Length, i => alphas[i].time, i => alphas[i].alpha, Mathf.Lerp, time, 1f);
             return color;
-        }
-
-        static Color Blend(int count, Func<int, float> timeOf, Func<int, Color> valueOf, float time)
-        {
-            if (count == 0)
-                return Color.white;
-            if (time <= timeOf(0))
-                return valueOf(0);
-            for (int i = 1; i < count; i++)
-            {
-                if (time <= timeOf(i))
-                    return Color.Lerp(valueOf(i - 1), valueOf(i), (time - timeOf(i - 1)) / (timeOf(i) - timeOf(i - 1)));
-            }
-            return valueOf(count - 1);
         }
     }
 
@@ -341,16 +342,7 @@ namespace UnityEngine
         /// </summary>
         public float Evaluate(float time)
         {
-            if (keys.Length == 0)
-                return 0;
-            if (time <= keys[0].time)
-                return keys[0].value;
-            for (int i = 1; i < keys.Length; i++)
-            {
-                if (time <= keys[i].time)
-                    return Mathf.Lerp(keys[i - 1].value, keys[i].value, (time - keys[i - 1].time) / (keys[i].time - keys[i - 1].time));
-            }
-            return keys[keys.Length - 1].value;
+            return Mathf.Piecewise(keys.Length, i => keys[i].time, i => keys[i].value, Mathf.Lerp, time, 0f);
         }
     }
 
