@@ -224,7 +224,7 @@ public class AtmosphereDisc : MonoBehaviour {
                 textData[(x + y * textureSize) * 4 + 2] = (byte)(color.b * 255);
                 textData[(x + y * textureSize) * 4 + 3] = (byte)(color.a * 255);
             }
-        Texture2D texture = new Texture2D(textureSize, textureSize, TextureFormat.RGBA32, true);
+        Texture2D texture = new Texture2D(textureSize, textureSize, TextureFormat.RGBA32, false);
         texture.LoadRawTextureData(textData);
         texture.Apply();
         texture.filterMode = FilterMode.Trilinear;

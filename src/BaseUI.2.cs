@@ -212,12 +212,14 @@ public partial class BaseUI : MonoBehaviour
 			{
 				if (displayedUIStack[i] == registeredUI[typeof(T)])
 				{
-					displayedUIStack[i].Hide(() =>
+					// The stack may change before an animated Hide ends, so the screen is kept, not i.
+					BaseUI hidingUI = displayedUIStack[i];
+					hidingUI.Hide(() =>
 					{
-						displayedUIStack[i].gameObject.SetActive(false);
-						displayedUIStack[i].OnHide();
-						displayedUIStack[i].transform.SetAsLastSibling();
-						displayedUIStack.RemoveAt(i);
+						hidingUI.gameObject.SetActive(false);
+						hidingUI.OnHide();
+						hidingUI.transform.SetAsLastSibling();
+						displayedUIStack.Remove(hidingUI);
 
 						if (onFinishHiding != null)
 						{

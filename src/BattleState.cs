@@ -92,7 +92,7 @@ public class BattleState : SpaceStateController
     /// </summary>
     void Update()
     {
-        // Both checks can pass in the same frame, and then both result screens are requested.
+        // When both ships reach zero in the same frame, the battle is lost.
         if (isBattle)
         {
             if (hero.hitPoints <= 0)
@@ -101,8 +101,7 @@ public class BattleState : SpaceStateController
 
                 isBattle = false;
             }
-
-            if (enemy.hitPoints <= 0)
+            else if (enemy.hitPoints <= 0)
             {
                 BaseUI.AsyncShowWithLoaderUI<BattleResultUI, LoaderUI>(0);
 

@@ -21,15 +21,16 @@ public class DialogNode
     public DialogNode() { }
 
     /// <summary>
-    /// i indexes the full answers array, including answers hidden by conditions; an out-of-range i
+    /// i indexes the answers GetAnswersList shows, those whose conditions pass; an out-of-range i
     /// returns empty and runs no actions.
     /// </summary>
     public string GetNextNode(int i)
     {
-        if (i < answers.Length && i >= 0)
+        DialogAnswer[] shown = answers == null ? new DialogAnswer[0] : Array.FindAll(answers, answer => answer.CheckConditions());
+        if (i < shown.Length && i >= 0)
         {
-            answers[i].InvokeActions();
-            return answers[i].nextNodeId;
+            shown[i].InvokeActions();
+            return shown[i].nextNodeId;
         }
 
         return string.Empty;
@@ -50,9 +51,10 @@ public class DialogNode
     {
         List<string> res = new List<string>();
 
-        foreach (var answer in answers)
-            if(answer.CheckConditions())
-                res.Add(answer.answer);
+        if (answers != null)
+            foreach (var answer in answers)
+                if(answer.CheckConditions())
+                    res.Add(answer.answer);
 
         return res.ToArray();
     }

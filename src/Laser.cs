@@ -52,7 +52,7 @@ public class Laser : Weapon
 
                     // Pushes the end point four times the offset again past the miss point so the
                     // beam runs on past the ship.
-                    ShowRay(startPosition, missPosition + (missPosition - this.transform.position)*4);
+                    ShowRay(startPosition, missPosition + (missPosition - startPosition)*4);
                 }
             }
         }

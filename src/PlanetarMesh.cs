@@ -75,6 +75,8 @@ public class PlanetarMesh : MonoBehaviour {
 		}
 		Mesh mesh = new Mesh ();
 		mesh.CombineMeshes (combine, false);
+		foreach (CombineInstance part in combine)
+			Destroy (part.mesh);
 		return mesh;
 	}
 	
@@ -92,6 +94,15 @@ public class PlanetarMesh : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 	
+	}
+	
+	// The mesh, textures and materials made here are not freed with the object.
+	void OnDestroy () {
+		Destroy (meshFilter.mesh);
+		foreach (Material material in meshRenderer.sharedMaterials) {
+			Destroy (material.mainTexture);
+			Destroy (material);
+		}
 	}
 	Material[] CreateMaterial () {
 		Material[] m = new Material[6];

@@ -200,10 +200,13 @@ public class Player {
 			System.Xml.XmlReaderSettings settings = new System.Xml.XmlReaderSettings();
 			settings.XmlResolver = null;
 			System.Xml.XmlReader xmlReader = System.Xml.XmlReader.Create(reader, settings);
-			Player loadStructure = (Player)serializer.Deserialize(xmlReader);
-			xmlReader.Close();
-			reader.Close();
-			return loadStructure;
+			try {
+				Player loadStructure = (Player)serializer.Deserialize(xmlReader);
+				return loadStructure;
+			} finally {
+				xmlReader.Close();
+				reader.Close();
+			}
 		}
 		return null;
 	}

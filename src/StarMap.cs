@@ -11,7 +11,7 @@ public class StarMap
     private const string starMapSaveFile = "/map.xml";
     /// <summary>
     /// Runs on first access to any StarMap member, so Stars is filled before any caller reads it; a
-    /// missing file triggers generation and a save here.
+    /// missing or unreadable file triggers generation and a save here.
     /// </summary>
     static StarMap()
     {
@@ -27,8 +27,7 @@ public class StarMap
     [XmlIgnore]
     public static List<StarSystem> Stars
     {
-        // Throws if instance is null; Load always leaves it non-null unless deserialization
-        // throws.
+        // Throws if instance is null; Load always leaves it non-null.
         get { return instance.stars; }
     }
 
@@ -225,9 +224,8 @@ public class StarMap
         star.colorKeys = GenerateStarColorKeys();
         objs.Add(star);
 
-        // Random.Range is re-evaluated each pass, so the planet count is not a fixed draw from
-        // 3..7.
-        for (int planetIndex = 0; planetIndex < Random.Range(3, 8); planetIndex++)
+        // The planet count is one draw from 3..7.
+        for (int planetIndex = 0, planetCount = Random.Range(3, 8); planetIndex < planetCount; planetIndex++)
         {
             SpaceObject planet = new SpaceObject();
             planet.name = "planet " + planetIndex.ToString();
@@ -247,22 +245,22 @@ public class StarMap
             {
                 List<InterestPoint> points = new List<InterestPoint>();
                 if (Random.Range(0, 100) < 90)
-                    for (int i = 0; i < Random.Range(10, 45); i++)
+                    for (int i = 0, count = Random.Range(10, 45); i < count; i++)
                     {
                         points.Add(new InterestPoint(PointType.resoursePoint, Random.onUnitSphere * planet.size, Random.Range(0, 2)));
                     }
                 if (Random.Range(0, 100) < 20)
-                    for (int i = 0; i < Random.Range(10, 25); i++)
+                    for (int i = 0, count = Random.Range(10, 25); i < count; i++)
                     {
                         points.Add(new InterestPoint(PointType.biologycalPoint, Random.onUnitSphere * planet.size, Random.Range(0, 3)));
                     }
                 if (Random.Range(0, 100) < 15)
-                    for (int i = 0; i < Random.Range(4, 12); i++)
+                    for (int i = 0, count = Random.Range(4, 12); i < count; i++)
                     {
                         points.Add(new InterestPoint(PointType.artificalPoint, Random.onUnitSphere * planet.size, Random.Range(0, 4)));
                     }
                 if (Random.Range(0, 100) < 10)
-                    for (int i = 0; i < Random.Range(4, 10); i++)
+                    for (int i = 0, count = Random.Range(4, 10); i < count; i++)
                     {
                         points.Add(new InterestPoint(PointType.energyPoint, Random.onUnitSphere * planet.size, Random.Range(0, 4)));
                     }
@@ -333,10 +331,20 @@ public class StarMap
         {
             System.Xml.Serialization.XmlSerializer deserializer = new System.Xml.Serialization.XmlSerializer(typeof(StarMap));
             System.IO.Stream reader = new System.IO.FileStream(Application.persistentDataPath + fileName, System.IO.FileMode.Open);
-            // Stream is closed only after a successful read; an exception here leaves it open.
-            StarMap map = (StarMap)deserializer.Deserialize(reader);
-            reader.Close();
-            return map;
+            try
+            {
+                StarMap map = (StarMap)deserializer.Deserialize(reader);
+                return map;
+            }
+            catch (System.InvalidOperationException)
+            {
+                // A corrupt or older map file is treated as missing, so Load generates a new one.
+                return null;
+            }
+            finally
+            {
+                reader.Close();
+            }
         }
         return null;
     }

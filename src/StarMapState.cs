@@ -204,17 +204,9 @@ public class StarMapState : SpaceStateController
                 });
                 var renderer = selectedSystemMarker.GetComponent<SpriteRenderer>();
 
-                if (IsCanReachStar(Player.info.StarId, starIndex))
-                {
-                    renderer.color = reachableStarColor;
-                    StarMapUI.ShowHyperJumpButton(true);
-                }
-                else
-                {
-                    renderer.color = unreachableStarColor;
-                    StarMapUI.ShowHyperJumpButton(false);
-                }
+                renderer.color = IsCanReachStar(Player.info.StarId, starIndex) ? reachableStarColor : unreachableStarColor;
             }
+            StarMapUI.ShowHyperJumpButton(IsCanReachStar(Player.info.StarId, starIndex));
         }
     }
 

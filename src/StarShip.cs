@@ -36,6 +36,8 @@ public class StarShip : MonoBehaviour
                 it.SetActive(false);
 
             // Отключение старого вооружения
+            foreach (var it in weapons)
+                it.gameObject.SetActive(false);
             weapons.Clear(); 
 
             // Наведение вновь добавленного вооружения
@@ -61,8 +63,8 @@ public class StarShip : MonoBehaviour
     
     public void OnHit(int enemyDamage, Vector3 hitPosition)
     {
-        // The test is below zero, so a ship at exactly 0 still takes hits and calls Die again.
-        if (hitPoints < 0)
+        // A ship at zero or below is already breaking apart and takes no more hits.
+        if (hitPoints <= 0)
             return;
 
         hitPoints -= enemyDamage;

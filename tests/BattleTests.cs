@@ -85,11 +85,11 @@ public class BattleTests
 
         ship.OnHit(40);
         ship.OnHit(10);
-        ship.OnHit(10);
-        Assert.Equal(-10, ship.hitPoints);
+        Assert.Equal(0, ship.hitPoints);
         Assert.All(parts, part => Assert.True(part.enabled));
         var before = parts.Select(p => p.transform.position).ToArray();
         Engine.Run(1);
+        Assert.DoesNotContain(Object.FindObjectsOfType<TextMesh>(), t => t.text == "10");
         Assert.All(parts.Zip(before), pair => Assert.NotEqual(pair.Second, pair.First.transform.position));
     }
 

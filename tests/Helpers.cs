@@ -68,20 +68,21 @@ static class Host
     }
 
     /// <summary>
-    /// From the battle's start, fires every ready weapon each second until a result screen shows.
+    /// From the battle's start, fires every ready weapon and looks each second until a result
+    /// screen shows.
     /// </summary>
-    public static string FireUntilEnd = string.Concat(Enumerable.Repeat("press Fire0;press Fire1;press Fire2;press Fire3;wait 1;", 25)) + "wait 2;";
+    public static string FireUntilEnd = string.Concat(Enumerable.Repeat("press Fire0;press Fire1;press Fire2;press Fire3;wait 1;look;", 25));
 
     /// <summary>
-    /// From a new game with seed 2: the jump to a star within reach, its system, its first planet
+    /// From a new game with seed 3: the jump to a star within reach, its system, its first planet
     /// and Scan, which starts a battle; the loader is still showing.
     /// </summary>
-    public const string JumpAndBattle = "press StartNewGame;wait 3;click 858 552;wait 0.5;press StartHyperJump;wait 2;press ShowStarSystem;wait 3;click 724 471;wait 2;press Scan";
+    public const string JumpAndBattle = "press StartNewGame;wait 3;click 912 591;wait 0.5;press StartHyperJump;wait 2;press ShowStarSystem;wait 3;click 562 244;wait 2;press Scan";
 
     /// <summary>
-    /// From a new game with seed 3: the first planet of the first star and Scan, which lands.
+    /// From a new game with seed 2: the first planet of the first star and Scan, which lands.
     /// </summary>
-    public const string Land = "press StartNewGame;wait 3;press ShowStarSystem;wait 3;click 650 521;wait 3;press Scan;wait 4";
+    public const string Land = "press StartNewGame;wait 3;press ShowStarSystem;wait 3;click 658 187;wait 3;press Scan;wait 4";
 }
 
 /// <summary>

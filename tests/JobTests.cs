@@ -34,13 +34,18 @@ public class JobTests
         var second = Host.LastLook(Host.Play(7, "press StartNewGame;wait 3;look", data));
         Assert.Equal(map, File.ReadAllText(Path.Combine(data, "map.xml")));
         Assert.Equal(Host.Objects(first, "Star(Clone)"), Host.Objects(second, "Star(Clone)"));
+
+        // A map file that can't be read is made anew.
+        File.WriteAllText(Path.Combine(data, "map.xml"), "<StarMap><stars>");
+        Assert.Equal(first, Host.LastLook(Host.Play(2, "press StartNewGame;wait 3;look", data)));
+        Assert.Equal(map, File.ReadAllText(Path.Combine(data, "map.xml")));
     }
 
     [Fact]
     public void J3_ContinueBringsBackTheSavedStarAndPlanet()
     {
         var data = Host.NewDataFolder();
-        var jumped = Host.LastLook(Host.Play(2, "press StartNewGame;wait 3;click 858 552;wait 0.5;press StartHyperJump;wait 3;look", data));
+        var jumped = Host.LastLook(Host.Play(2, "press StartNewGame;wait 3;click 665 601;wait 0.5;press StartHyperJump;wait 3;look", data));
         var continued = Host.LastLook(Host.Play(2, "press ContinueGame;wait 3;look", data));
 
         Assert.Equal("view StarMap", continued[0]);
@@ -51,10 +56,10 @@ public class JobTests
 
         // Saved on a planet: the system shows the ship above that planet, and the camera on it.
         var landed = Host.NewDataFolder();
-        Host.Play(3, Host.Land + ";press StarSystem;wait 3", landed);
+        Host.Play(2, Host.Land + ";press StarSystem;wait 3", landed);
         var id = (int)XElement.Load(Path.Combine(landed, "player.xml")).Attribute("objId");
         var planet = XElement.Load(Path.Combine(landed, "map.xml")).Descendants("s").First().Descendants("o").ElementAt(id).Attribute("n").Value;
-        var system = Host.LastLook(Host.Play(3, "press ContinueGame;wait 3;press ShowStarSystem;wait 3;look", landed));
+        var system = Host.LastLook(Host.Play(2, "press ContinueGame;wait 3;press ShowStarSystem;wait 3;look", landed));
         var at = Host.Point(Host.Objects(system, "StarSystem/" + planet + "/").Single());
         var ship = Host.Point(string.Join(" ", system.Single(l => l.EndsWith("StarSystem/ShipMarker")).Split(' ').Skip(1).Take(2)));
         Assert.True((at - new Vector2(640, 360)).magnitude < 3);
@@ -79,7 +84,7 @@ public class JobTests
         Assert.Equal(stars.Length, looks.Length);
         int green = looks.Count(l => l.Contains(" 0 1 0 StarMap/SelectedMarker") && l.Contains("button StartHyperJump on"));
         int red = looks.Count(l => l.Contains(" 1 0 0 StarMap/SelectedMarker") && l.Contains("button StartHyperJump off"));
-        Assert.Equal(2, green);  // stars 16 and 1 of this galaxy lie within 5 of star 0
+        Assert.Equal(3, green);  // stars 1, 16 and 17 of this galaxy lie within 5 of star 0
         Assert.Equal(stars.Length, green + red);
     }
 
@@ -87,7 +92,7 @@ public class JobTests
     public void J6_HyperJumpMovesToTheStarAndSavesIt()
     {
         var data = Host.NewDataFolder();
-        var look = Host.LastLook(Host.Play(2, "press StartNewGame;wait 3;click 858 552;wait 0.5;press StartHyperJump;wait 3;look", data));
+        var look = Host.LastLook(Host.Play(2, "press StartNewGame;wait 3;click 665 601;wait 0.5;press StartHyperJump;wait 3;look", data));
 
         Assert.Equal("1", XElement.Load(Path.Combine(data, "player.xml")).Attribute("starId").Value);
         Assert.Contains("sprite 640 360 1 1 1 StarMap/CurrentMarker", look);
@@ -116,9 +121,9 @@ public class JobTests
     [Fact]
     public void J8_ScanLandsOrStartsABattleAndAlwaysLandsWhereLandedBefore()
     {
-        Assert.Equal("view Battle", Host.LastLook(Host.Play(2, Host.JumpAndBattle + ";wait 3;look"))[0]);
+        Assert.Equal("view Battle", Host.LastLook(Host.Play(3, Host.JumpAndBattle + ";wait 3;look"))[0]);
 
-        var output = Host.Play(3, Host.Land + ";look;press StarSystem;wait 3;press Scan;wait 4;look;press StarSystem;wait 3;press Scan;wait 4;look");
+        var output = Host.Play(2, Host.Land + ";look;press StarSystem;wait 3;press Scan;wait 4;look;press StarSystem;wait 3;press Scan;wait 4;look");
         Assert.Equal(3, output.Split("view PlanetarSpace\nscreen PlanetarUI").Length - 1);
     }
 
@@ -126,11 +131,11 @@ public class JobTests
     public void J9_CollectingAPointAddsResourcesAndDiscoversItsNeighbours()
     {
         var data = Host.NewDataFolder();
-        var output = Host.Play(3, Host.Land + ";look;click 751 272;wait 1;look;press StarSystem;wait 3", data);
+        var output = Host.Play(2, Host.Land + ";look;click 624 531;wait 1;look;press StarSystem;wait 3", data);
         var before = Host.LastLook(output.Substring(0, output.LastIndexOf("view ")));
         var after = Host.LastLook(output);
 
-        Assert.Contains("751 272", Host.Objects(before, "InterestPoint"));
+        Assert.Contains("624 531", Host.Objects(before, "InterestPoint"));
         Assert.Contains("transuranic: 0", before.Single(l => l.Contains("DebugResourceInfo")));
         Assert.DoesNotContain("transuranic: 0", after.Single(l => l.Contains("DebugResourceInfo")));
         var save = XElement.Load(Path.Combine(data, "player.xml"));
@@ -144,7 +149,7 @@ public class JobTests
     {
         var data = Host.NewDataFolder();
         var drops = string.Concat(Enumerable.Repeat("press DropScanner;click 640 420;wait 1;", 5));
-        var output = Host.Play(3, Host.Land + ";look;press DropScanner;click 640 420;wait 1;look;" + drops + "look;press StarSystem;wait 3", data);
+        var output = Host.Play(2, Host.Land + ";look;press DropScanner;click 640 420;wait 1;look;" + drops + "look;press StarSystem;wait 3", data);
         var looks = output.Split("view PlanetarSpace").Skip(1).ToArray();
 
         Assert.Contains("text DropScannerCountLabel \"5\"", looks[0]);
@@ -160,7 +165,7 @@ public class JobTests
     [Fact]
     public void J11_DialogHidesFailedAnswersAndFollowsTheChosenOne()
     {
-        var output = Host.Play(3, Host.Land + ";key Space;wait 2;look;press SelectAnswer0;look;press SelectAnswer1;look");
+        var output = Host.Play(2, Host.Land + ";key Space;wait 2;look;press SelectAnswer0;look;press SelectAnswer1;look");
         var looks = output.Split("screen DialogUI").Skip(1).Select(l => string.Join("\n", l.Split('\n').Where(x => x.StartsWith("  ")))).ToArray();
 
         Assert.Equal(new[] { "  button SelectAnswer0 on", "  button SelectAnswer1 on", "  button SelectAnswer2 on", "  text QuestionLabel \"Привет, ты кто?\"", "  text AnswerLabels0 \"3аново\"", "  text AnswerLabels1 \"Я гриб\"", "  text AnswerLabels2 \"Я не гриб\"" },
@@ -173,15 +178,15 @@ public class JobTests
     [Fact]
     public void J12_ShipDetailsShowsOneCargoCellPerResourceHeld()
     {
-        var look = Host.LastLook(Host.Play(3, Host.Land + ";click 751 272;wait 1;press ShipDetails;wait 3;look;press StarSystem;wait 3;press ShipDetails;wait 3;look"));
+        var look = Host.LastLook(Host.Play(2, Host.Land + ";click 624 531;wait 1;press ShipDetails;wait 3;look;press StarSystem;wait 3;press ShipDetails;wait 3;look"));
 
-        Assert.Equal(new[] { "view LocalSpace", "screen ShipDetailsUI", "  button StarSystem on", "  button Cargo on", "  button Artifacts on", "  button Equip on", "  text CargoNameLabel \"transuranic\"", "  text CargoCountLabel \"8\"" }, look);
+        Assert.Equal(new[] { "view LocalSpace", "screen ShipDetailsUI", "  button StarSystem on", "  button Cargo on", "  button Artifacts on", "  button Equip on", "  text CargoNameLabel \"transuranic\"", "  text CargoCountLabel \"7\"" }, look);
     }
 
     [Fact]
     public void J13_BattleWeaponsReloadHitAndTheEnemyFiresAfterTwoSeconds()
     {
-        var output = Host.Play(2, Host.JumpAndBattle + ";wait 1;look;wait 2.5;look;press Fire0;press Fire1;wait 0.3;look;wait 3;look");
+        var output = Host.Play(3, Host.JumpAndBattle + ";wait 1;look;wait 2.5;look;press Fire0;press Fire1;wait 0.3;look;wait 3;look");
         var looks = output.Split("view Battle").Skip(1).ToArray();
 
         Assert.Contains("text HeroHitPointsCount \"200\"", looks[0]);
@@ -199,12 +204,14 @@ public class JobTests
     public void J14_WonBattleShowsTheResultAndReturnsToTheSystem()
     {
         var data = Host.NewDataFolder();
-        var output = Host.Play(2, Host.JumpAndBattle + ";wait 3;" + Host.FireUntilEnd + "look;wait 1;look;press CollectResource0;press GoToStarSystem;wait 3;look", data);
+        var output = Host.Play(3, Host.JumpAndBattle + ";wait 3;" + Host.FireUntilEnd + "press CollectResource0;press GoToStarSystem;wait 3;look", data);
         var looks = output.Split("view Battle").Skip(1).ToArray();
+        int won = Array.FindIndex(looks, l => l.StartsWith("\nscreen BattleResultUI\n"));
 
-        Assert.StartsWith("\nscreen BattleResultUI\n", looks[looks.Length - 2]);
-        var parts = Host.LastLook(looks[looks.Length - 2]).Where(l => l.Contains("ship_2(Clone)/")).ToArray();
-        Assert.NotEqual(parts, Host.LastLook(looks[looks.Length - 1]).Where(l => l.Contains("ship_2(Clone)/")));
+        Assert.True(won > 0);
+        var parts = Host.LastLook(looks[won]).Where(l => l.Contains("ship_2(Clone)/")).ToArray();
+        Assert.NotEmpty(parts);
+        Assert.NotEqual(parts, Host.LastLook(looks[won + 1]).Where(l => l.Contains("ship_2(Clone)/")));
         Assert.Contains("0Resource collected", output);
         Assert.Equal(new[] { "view StarSystem", "screen StarSystemUI" }, Host.LastLook(output).Take(2));
         Assert.Equal("1", XElement.Load(Path.Combine(data, "player.xml")).Attribute("objId").Value);
@@ -213,13 +220,13 @@ public class JobTests
     [Fact]
     public void J15_LostBattleReturnsToAMenuThatPlaysAgain()
     {
-        var output = Host.Play(2, Host.JumpAndBattle + ";wait 63;look;press ReturnToMainMenu;wait 3;look;press ContinueGame;wait 3;press ShowStarSystem;wait 3;look");
+        var output = Host.Play(3, Host.JumpAndBattle + ";wait 63;look;press ReturnToMainMenu;wait 3;look;press ContinueGame;wait 3;press ShowStarSystem;wait 3;look");
         var looks = output.Split("view ").Skip(1).ToArray();
 
         Assert.StartsWith("Battle\nscreen LoseUI\n  button ReturnToMainMenu on\n", looks[0]);
         Assert.Contains("screen MainMenuUI\n  button ContinueGame on\n", looks[0]);
         Assert.StartsWith("StarSystem\nscreen StarSystemUI", looks[1]);
-        Assert.Contains("object 724 471 StarSystem/planet 0", looks[1]);
+        Assert.Contains("object 562 244 StarSystem/planet 0", looks[1]);
     }
 
     [Fact]

@@ -71,15 +71,16 @@ public class LogicTests
             {
                 new DialogAnswer("again", "start", new[] { new TriggerAction(TriggerAction.Type.SetTriggerValue, "grib", 1) }),
                 new DialogAnswer("grib", "end", null, new[] { new Condition("grib", Condition.Type.Equal, 0) }),
+                new DialogAnswer("not grib", "away"),
             },
             actions = new[] { new TriggerAction(TriggerAction.Type.IncreaseTrigger, "visits") },
         };
         node.InvokeActions();
-        Assert.Equal(new[] { "again", "grib" }, node.GetAnswersList());
+        Assert.Equal(new[] { "again", "grib", "not grib" }, node.GetAnswersList());
 
         Assert.Equal("start", node.GetNextNode(0));
-        Assert.Equal(new[] { "again" }, node.GetAnswersList());
-        Assert.Equal("end", node.GetNextNode(1));
+        Assert.Equal(new[] { "again", "not grib" }, node.GetAnswersList());
+        Assert.Equal("away", node.GetNextNode(1));
         Assert.Equal(string.Empty, node.GetNextNode(2));
         Assert.Equal(string.Empty, node.GetNextNode(-1));
         Assert.Equal(1, Logic.triggers["visits"]);
@@ -93,10 +94,12 @@ public class LogicTests
             "<answers><DialogAnswer answer=\"me\" next=\"end\"><actions><TriggerAction type=\"inc\" name=\"met\" value=\"2\" /></actions>" +
             "<conditions><Condition con=\"less\" a=\"met\" b=\"1\" /></conditions></DialogAnswer></answers>" +
             "<actions><TriggerAction type=\"set\" name=\"seen\" value=\"1\" /></actions></DialogNode>" +
-            "<DialogNode id=\"end\" quest=\"Bye\"><answers /></DialogNode></nodes></Dialog>"));
+            "<DialogNode id=\"end\" quest=\"Bye\" /></nodes></Dialog>"));
 
         Assert.Equal("talk", dialog.name);
         Assert.Equal("Bye", dialog["end"].question);
+        Assert.Empty(dialog["end"].GetAnswersList());
+        Assert.Equal(string.Empty, dialog["end"].GetNextNode(0));
         Assert.Null(dialog["none"]);
         var start = dialog["start"];
         start.InvokeActions();

@@ -47,6 +47,18 @@ public class ScenePieceTests
         Assert.Equal(520, scattering.GetComponent<MeshFilter>().mesh.vertices.Length);
         Assert.Equal(camera.rotation, disc.transform.rotation);
         Assert.Equal(camera.rotation, scattering.transform.rotation);
+        Assert.NotNull(disc.GetComponent<MeshRenderer>().sharedMaterial);
+        Assert.NotNull(scattering.GetComponent<MeshRenderer>().sharedMaterial);
+
+        // Another planet frees the mesh, textures and materials of the one before.
+        var mesh = surface.GetComponent<MeshFilter>().mesh;
+        var material = surface.GetComponent<MeshRenderer>().sharedMaterials[0];
+        var texture = material.mainTexture;
+        Player.info.currentObjectId = 0;
+        Game.SetGameState(Game.State.StarSystem);
+        Game.SetGameState(Game.State.PlanetarScene);
+        Engine.Run(0.2f);
+        Assert.True(mesh == null && material == null && texture == null);
 
         Game.SetGameState(Game.State.ShipDetails);
         var panels = Object.FindObjectsOfType<FoldController>();

@@ -74,6 +74,15 @@ public class ScriptTests
         BaseUI.Hide<StarMapUI>();
         Assert.Equal(new[] { "ShipDetailsUI" }, Shown());
         Assert.False(BaseUI.Create<StarMapUI>().IsShowed);
+
+        // The stack changes while the loader fades out; the loader is the one removed.
+        BaseUI.Show<LoaderUI>(1);
+        Engine.Run(0.5f);
+        BaseUI.Hide<LoaderUI>();
+        BaseUI.ShowModal<DialogUI>();
+        BaseUI.Hide<ShipDetailsUI>();
+        Engine.Run(0.5f);
+        Assert.Equal(new[] { "DialogUI" }, Shown());
     }
 
     [Fact]
@@ -139,6 +148,25 @@ public class ScriptTests
 
         Engine.Run(5);
         Assert.Equal(-3f, camera.transform.localPosition.z, 2);
+    }
+
+    [Fact]
+    public void AReachableStarOffersTheJumpWithoutASelectionMarker()
+    {
+        Engine.Reset();
+        var stars = StarMap.Stars;
+        int from = stars.FindIndex(a => stars.Any(b => b != a && (b.position - a.position).sqrMagnitude < 25));
+        int to = stars.FindIndex(b => b != stars[from] && (b.position - stars[from].position).sqrMagnitude < 25);
+        Player.info = new Player() { starId = from };
+        Application.LoadLevelAsync("MainMenu");
+        Engine.Run(0.1f);
+        Application.LoadLevelAsync("GameScene");
+        Engine.Run(0.2f);
+        var map = Object.FindObjectOfType<StarMapState>();
+        Scenes.Set(map, "selectedSystemMarker", null);
+
+        typeof(StarMapState).GetMethod("SelectStar", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(map, new object[] { to });
+        Assert.True(Object.FindObjectOfType<StarMapUI>().GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.name == "StartHyperJump").interactable);
     }
 
     static InterestPointController NewPointPrototype()

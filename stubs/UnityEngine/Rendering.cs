@@ -86,21 +86,27 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        readonly int width, height;
-        readonly TextureFormat format;
+        readonly int size;
         internal byte[] data;
 
+        /// <summary>
+        /// With a mip chain, the raw data holds every level, each half the size of the one before,
+        /// down to 1 × 1.
+        /// </summary>
         public Texture2D(int width, int height, TextureFormat format, bool mipChain)
         {
-            this.width = width;
-            this.height = height;
-            this.format = format;
-            data = new byte[width * height * (int)format];
+            for (int w = width, h = height; ; w = Math.Max(1, w / 2), h = Math.Max(1, h / 2))
+            {
+                size += w * h * (int)format;
+                if (!mipChain || (w == 1 && h == 1))
+                    break;
+            }
+            data = new byte[size];
         }
 
         public void LoadRawTextureData(byte[] data)
         {
-            if (data.Length < width * height * (int)format)
+            if (data.Length < size)
                 throw new UnityException("LoadRawTextureData: not enough data provided (will result in overread).");
             this.data = (byte[])data.Clone();
         }
