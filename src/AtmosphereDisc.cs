@@ -217,7 +217,7 @@ public class AtmosphereDisc : MonoBehaviour {
             for (int y = 0; y < textureSize; y++)
             {
                 // Colour depends only on y: row 0 samples the gradient at 0, row 15 at 1.
-                color = atmosphereColor.Evaluate(((float)y) / ((float)(textureSize - 1)));
+                color = atmosphereColor.Evaluate((float)y / (textureSize - 1));
 
                 textData[(x + y * textureSize) * 4] = (byte)(color.r * 255);
                 textData[(x + y * textureSize) * 4 + 1] = (byte)(color.g * 255);

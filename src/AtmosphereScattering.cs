@@ -170,7 +170,7 @@ public class AtmosphereScattering : MonoBehaviour {
             for (int y = 0; y < textureSize; y++)
             {
                 // Colour varies only with y, sampled from 0 at row 0 to 1 at row 31.
-                color = atmosphereColor.Evaluate(((float)y) / ((float)(textureSize - 1)));
+                color = atmosphereColor.Evaluate((float)y / (textureSize - 1));
 
                 textData[(x + y * textureSize) * 4] = (byte)(color.r * 255);
                 textData[(x + y * textureSize) * 4 + 1] = (byte)(color.g * 255);

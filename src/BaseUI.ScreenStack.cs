@@ -33,7 +33,7 @@ public partial class BaseUI : MonoBehaviour
 				}
                 else
                 {
-                    GameObject canvas = (GameObject)Instantiate(Resources.Load(pathToUIPrefabs + "Canvas")) as GameObject;
+                    GameObject canvas = (GameObject)Instantiate(Resources.Load(pathToUIPrefabs + "Canvas"));
                     mainCanvas = canvas.transform;
                 }
 

@@ -38,7 +38,7 @@ public class PlanetarController : MonoBehaviour
         {
             // Key times are i/Length, so the last key sits below 1: with 4 keys, 0, 0.25, 0.5,
             // 0.75.
-            colorKeys[colorIndex] = new GradientColorKey(planet.colorKeys[colorIndex], (float)colorIndex / (float)planet.colorKeys.Length);
+            colorKeys[colorIndex] = new GradientColorKey(planet.colorKeys[colorIndex], (float)colorIndex / planet.colorKeys.Length);
         }
         planetarMesh.groundColor.SetKeys(colorKeys, planetarMesh.groundColor.alphaKeys);
         planetarMesh.radius = planet.size;

@@ -63,7 +63,7 @@ public class PlanetarSpaceState : SpaceStateController  {
 		
 		GradientColorKey[] gK = new GradientColorKey[planet.colorKeys.Length];
 		for (int i = 0; i < planet.colorKeys.Length;i ++) {
-			gK[i] = new GradientColorKey(From32(planet.colorKeys[i]), (float)i/(float)planet.colorKeys.Length);
+			gK[i] = new GradientColorKey(From32(planet.colorKeys[i]), (float)i/planet.colorKeys.Length);
 		}
 		planetarMesh.groundColor.SetKeys(gK, planetarMesh.groundColor.alphaKeys);
 		

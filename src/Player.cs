@@ -201,8 +201,7 @@ public class Player {
 			settings.XmlResolver = null;
 			System.Xml.XmlReader xmlReader = System.Xml.XmlReader.Create(reader, settings);
 			try {
-				Player loadStructure = (Player)serializer.Deserialize(xmlReader);
-				return loadStructure;
+				return (Player)serializer.Deserialize(xmlReader);
 			} finally {
 				xmlReader.Close();
 				reader.Close();

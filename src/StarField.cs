@@ -13,7 +13,6 @@ public class StarField : MonoBehaviour
     Mesh CreateMesh(float radius, int details = 18)
     {
         Mesh mesh = new Mesh();
-        int starsCount = this.starsCount;
         Vector3[] vertices = new Vector3[starsCount * 4];
         Vector2[] vertices2 = new Vector2[starsCount * 4];
         int[] trinagles = new int[starsCount * 6];

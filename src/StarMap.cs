@@ -217,12 +217,11 @@ public class StarMap
 
     private static void GenerateSystem(StarSystem system, int starIndex)
     {
-        List<SpaceObject> objs = system.objects;
         SpaceObject star = new SpaceObject();
         star.name = "Star";
         star.type = SpaceObjectType.star;
         star.colorKeys = GenerateStarColorKeys();
-        objs.Add(star);
+        system.objects.Add(star);
 
         // The planet count is one draw from 3..7.
         for (int planetIndex = 0, planetCount = Random.Range(3, 8); planetIndex < planetCount; planetIndex++)
@@ -285,7 +284,7 @@ public class StarMap
         for (int i = 0; i < colorKeys.Length; i++)
         {
             // Integer Range excludes 255, so channels span 0 to 254.
-            colorKeys[i] = new Color32((byte)Random.Range(0,255), (byte)Random.Range(0,255), (byte)Random.Range(0, 255), (byte)255);
+            colorKeys[i] = new Color32((byte)Random.Range(0,255), (byte)Random.Range(0,255), (byte)Random.Range(0, 255), 255);
         }
         return colorKeys;
     }
@@ -299,7 +298,7 @@ public class StarMap
             byte r2 = (byte)Random.Range(150, 255);
             // Red and green share one value, so stars range from white-ish to yellow or blue
             // tints.
-            colorKeys[i] = new Color32(b, b, r2, (byte)255);
+            colorKeys[i] = new Color32(b, b, r2, 255);
         }
         return colorKeys;
     }
@@ -333,8 +332,7 @@ public class StarMap
             System.IO.Stream reader = new System.IO.FileStream(Application.persistentDataPath + fileName, System.IO.FileMode.Open);
             try
             {
-                StarMap map = (StarMap)deserializer.Deserialize(reader);
-                return map;
+                return (StarMap)deserializer.Deserialize(reader);
             }
             catch (System.InvalidOperationException)
             {

@@ -135,7 +135,7 @@ public class StarMapState : SpaceStateController
 
     SphereCollider LoadStar(Vector3 position)
     {
-        var obj = Instantiate(starObject) as GameObject;
+        var obj = Instantiate(starObject);
         obj.SetActive(true);
         obj.transform.parent = transform;
         obj.transform.position = position;

@@ -30,7 +30,7 @@ public static class Utils
     /// </summary>
     public static T LoadPrefab<T>(string path, Vector3 position = default(Vector3), Transform parent = null) where T : Component
     {
-        var newObject = (GameObject)Object.Instantiate(Resources.Load<GameObject>(path));
+        var newObject = Object.Instantiate(Resources.Load<GameObject>(path));
         if (parent != null)
             newObject.transform.SetParent(parent, false);
         newObject.transform.localPosition = position;
