@@ -20,7 +20,7 @@ public class BattleResultUI : BaseUI
         CameraController.SetNeedDistance(30);
         AsyncShowWithLoaderUI<StarSystemUI, LoaderUI>(0, () =>
         {
-            Game.SetGameState(1);
+            Game.SetGameState(Game.State.StarSystem);
         });
     }
 }

@@ -66,7 +66,7 @@ public class BattleState : SpaceStateController
         for (int i = 0; i < enemyWeapons.Length; i++)
         {
             // Each slot gets one of the three weapon types at random, and repeats are allowed.
-            enemyWeapons[i] = Utils.LoadPrefab<Weapon>("Prefabs/Weapons/" + weaponNames[Random.Range(0, 3)]);
+            enemyWeapons[i] = Utils.LoadPrefab<Weapon>("Prefabs/Weapons/" + weaponNames[Random.Range(0, weaponNames.Length)]);
         }
         enemy.AttachWeapons(enemyWeapons);
         enemy.gameObject.AddComponent<StarShipAI>();

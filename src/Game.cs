@@ -51,13 +51,13 @@ public class Game : MonoBehaviour
     /// <summary>
     /// Static entry point; calls made before Start has set the instance are ignored.
     /// </summary>
-    public static void SetGameState(int state = 0)
+    public static void SetGameState(int state = State.StarMap)
     {
         if (instance != null)
             instance.SetState(state);
     }
 
-    private void SetState(int state = 0)
+    private void SetState(int state = State.StarMap)
     {
         if (state == currentState)
             return;
@@ -74,19 +74,19 @@ public class Game : MonoBehaviour
         // A value outside 0 to 4 keeps the controller that was just hidden, and it is shown again.
         switch (state)
         {
-            case 0:
+            case State.StarMap:
                 currentStateObject = starmap;
                 break;
-            case 1:
+            case State.StarSystem:
                 currentStateObject = system;
                 break;
-            case 2:
+            case State.ShipDetails:
                 currentStateObject = localSpace;
                 break;
-            case 3:
+            case State.PlanetarScene:
                 currentStateObject = planetSpace;
                 break;
-            case 4:
+            case State.Battle:
                 currentStateObject = battleSpace;
                 break;
         }

@@ -30,9 +30,9 @@ public class PlanetarMesh : MonoBehaviour {
 		int res = this.details;
 		
 		int planeVertexCount = (res + 1) * (res + 1);
-		CombineInstance[] combine = new CombineInstance[6];
+		CombineInstance[] combine = new CombineInstance[sides.Length];
 		
-		for (int side = 0; side < 6; side++) { 
+		for (int side = 0; side < sides.Length; side++) { 
 			Vector3[] vertices = new Vector3[planeVertexCount];
 			Vector2[] uv = new Vector2[planeVertexCount];
 			Vector3[] normals = new Vector3[planeVertexCount];
@@ -105,9 +105,9 @@ public class PlanetarMesh : MonoBehaviour {
 		}
 	}
 	Material[] CreateMaterial () {
-		Material[] m = new Material[6];
+		Material[] m = new Material[sides.Length];
 		float min = 1, max = 0;
-		for (int side = 0; side < 6; side ++) {
+		for (int side = 0; side < sides.Length; side ++) {
 			byte[] rawData = new byte[textureSize * textureSize * 4];
 			
 			for (int x = 0; x < textureSize; x++) {
