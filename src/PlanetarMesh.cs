@@ -33,21 +33,21 @@ public class PlanetarMesh : MonoBehaviour {
 		CombineInstance[] combine = new CombineInstance[sides.Length];
 		
 		for (int side = 0; side < sides.Length; side++) { 
-			Vector3[] vertices = new Vector3[planeVertexCount];
-			Vector2[] uv = new Vector2[planeVertexCount];
 			Vector3[] normals = new Vector3[planeVertexCount];
+			Vector2[] uv = new Vector2[planeVertexCount];
+			Vector3[] vertices = new Vector3[planeVertexCount];
 			Color[] colors = new Color[planeVertexCount];
 			
 			int[] triangles = new int[res * res * 2 * 6];
 			
 			for (int y = 0; y <= res; y++)
 				for (int x = 0; x <= res; x++) {
-					vertices [x + y * (res + 1)] = (sides [side] * new Vector3 (1 - 2 * x / ((float)res), 1 - 2 * y / ((float)res), 1)).normalized;
+					normals [x + y * (res + 1)] = (sides [side] * new Vector3 (1 - 2 * x / ((float)res), 1 - 2 * y / ((float)res), 1)).normalized;
 				}
 			
 			for (int y = 0; y <= res; y++)
 				for (int x = 0; x <= res; x++) {
-					normals [x + y * (res + 1)] = vertices [x + y * (res + 1)] * radius;
+					vertices [x + y * (res + 1)] = normals [x + y * (res + 1)] * radius;
 					colors [x + y * (res + 1)] = new Color(1, 1, 1);
 					uv [x + y * (res + 1)] = new Vector2 (1f * x / res, 1f * y / res);
 				}
@@ -65,11 +65,11 @@ public class PlanetarMesh : MonoBehaviour {
 			combine [side] = new CombineInstance ();
 			combine [side].transform = Matrix4x4.identity;
 			Mesh m = new Mesh ();
-			m.vertices = normals;
+			m.vertices = vertices;
 			m.uv = uv;
 			m.colors = colors;
 			m.triangles = triangles;
-			m.normals = vertices;
+			m.normals = normals;
 			combine [side].mesh = m;
 			
 		}

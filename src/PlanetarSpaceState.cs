@@ -61,11 +61,11 @@ public class PlanetarSpaceState : SpaceStateController  {
 		go.transform.parent = transform;
 		planetarMesh = go.AddComponent<PlanetarMesh>();
 		
-		GradientColorKey[] gK = new GradientColorKey[planet.colorKeys.Length];
+		GradientColorKey[] colorKeys = new GradientColorKey[planet.colorKeys.Length];
 		for (int i = 0; i < planet.colorKeys.Length;i ++) {
-			gK[i] = new GradientColorKey(From32(planet.colorKeys[i]), (float)i/planet.colorKeys.Length);
+			colorKeys[i] = new GradientColorKey(From32(planet.colorKeys[i]), (float)i/planet.colorKeys.Length);
 		}
-		planetarMesh.groundColor.SetKeys(gK, planetarMesh.groundColor.alphaKeys);
+		planetarMesh.groundColor.SetKeys(colorKeys, planetarMesh.groundColor.alphaKeys);
 		
 		planetarMesh.radius = planet.size * sizeMultiplier;
 		planetarMesh.textureSize = 512;

@@ -14,8 +14,8 @@ public class StarField : MonoBehaviour
     {
         Mesh mesh = new Mesh();
         Vector3[] vertices = new Vector3[starsCount * 4];
-        Vector2[] vertices2 = new Vector2[starsCount * 4];
-        int[] trinagles = new int[starsCount * 6];
+        Vector2[] uv = new Vector2[starsCount * 4];
+        int[] triangles = new int[starsCount * 6];
         Quaternion rotation;
         for (int i = 0; i < starsCount; i++)
         {
@@ -27,24 +27,24 @@ public class StarField : MonoBehaviour
             vertices[i * 4 + 2] = rotation * new Vector3(-size, 0, radius);
             vertices[i * 4 + 3] = rotation * new Vector3(0, -size, radius);
 
-            vertices2[i * 4] = new Vector2(0, 0);
-            vertices2[i * 4 + 1] = new Vector2(1, 0);
-            vertices2[i * 4 + 2] = new Vector2(1, 1);
-            vertices2[i * 4 + 3] = new Vector2(0, 1);
+            uv[i * 4] = new Vector2(0, 0);
+            uv[i * 4 + 1] = new Vector2(1, 0);
+            uv[i * 4 + 2] = new Vector2(1, 1);
+            uv[i * 4 + 3] = new Vector2(0, 1);
         }
         for (int i = 0; i < starsCount; i++)
         {
             // Two triangles per quad share the 0-2 diagonal.
-            trinagles[i * 6] = i * 4;
-            trinagles[i * 6 + 1] = i * 4 + 2;
-            trinagles[i * 6 + 2] = i * 4 + 1;
-            trinagles[i * 6 + 3] = i * 4;
-            trinagles[i * 6 + 4] = i * 4 + 3;
-            trinagles[i * 6 + 5] = i * 4 + 2;
+            triangles[i * 6] = i * 4;
+            triangles[i * 6 + 1] = i * 4 + 2;
+            triangles[i * 6 + 2] = i * 4 + 1;
+            triangles[i * 6 + 3] = i * 4;
+            triangles[i * 6 + 4] = i * 4 + 3;
+            triangles[i * 6 + 5] = i * 4 + 2;
         }
         mesh.vertices = vertices;
-        mesh.uv = vertices2;
-        mesh.triangles = trinagles;
+        mesh.uv = uv;
+        mesh.triangles = triangles;
         return mesh;
     }
 

@@ -177,7 +177,7 @@ public class StarMap
         float weightZ = 1.8f;
         float weightY = 1.0f;
         stars = new List<StarSystem>();
-        int seed = 0;
+        int starId = 0;
         Vector3 shift = new Vector3(weightX, weightY, weightZ);
         for (int i = 0; i < 30; i++)
         {
@@ -203,13 +203,13 @@ public class StarMap
                 }
                 else
                     continue;
-                float shift2 = 0f;
+                float columnShift = 0f;
                 // Even columns shift half a cell in z, giving a staggered layout.
                 if (i % 2 == 0)
-                    shift2 = 0.5f;
-                StarSystem system = new StarSystem(seed, new Vector3((i - 15) * 3 + Random.Range(-shift.x, shift.x), Random.Range(-shift.y, shift.y), (shift2 + j - 15) * 3 + Random.Range(-shift.z, shift.z)));
-                // Seed counts only kept stars, so ids stay contiguous and equal list indices.
-                seed++;
+                    columnShift = 0.5f;
+                StarSystem system = new StarSystem(starId, new Vector3((i - 15) * 3 + Random.Range(-shift.x, shift.x), Random.Range(-shift.y, shift.y), (columnShift + j - 15) * 3 + Random.Range(-shift.z, shift.z)));
+                // starId counts only kept stars, so ids stay contiguous and equal list indices.
+                starId++;
                 stars.Add(system);
             }
         }
@@ -294,11 +294,11 @@ public class StarMap
         Color32[] colorKeys = new Color32[Random.Range(3, 8)];
         for (int i = 0; i < colorKeys.Length; i++)
         {
-            byte b = (byte)Random.Range(150, 255);
-            byte r2 = (byte)Random.Range(150, 255);
+            byte redGreen = (byte)Random.Range(150, 255);
+            byte blue = (byte)Random.Range(150, 255);
             // Red and green share one value, so stars range from white-ish to yellow or blue
             // tints.
-            colorKeys[i] = new Color32(b, b, r2, 255);
+            colorKeys[i] = new Color32(redGreen, redGreen, blue, 255);
         }
         return colorKeys;
     }

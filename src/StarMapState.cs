@@ -17,11 +17,11 @@ public class StarMapState : SpaceStateController
     [SerializeField] Color unreachableStarColor = Color.red;
     [SerializeField] GameObject currentSystemMarker;
     [SerializeField] GameObject selectedSystemMarker;
-    List<CashedStar> starsPool = new List<CashedStar>();
+    List<CachedStar> starsPool = new List<CachedStar>();
     List<LineRenderer> routes = new List<LineRenderer>();
 
     int selectedStar = -1;
-    const float weight = 0.05f;
+    const float routeWidth = 0.05f;
 
     public static StarMapState instance = null;
 
@@ -87,9 +87,9 @@ public class StarMapState : SpaceStateController
         Vector3 currentStarPosition = StarMap.Stars[Player.info.StarId].position;
         for (int i = 0; i < StarMap.Stars.Count; i++)
         {
-            Vector3 one = StarMap.Stars[i].position - currentStarPosition;
+            Vector3 offset = StarMap.Stars[i].position - currentStarPosition;
             // 1600 is 40 squared: only stars within 40 units get a clickable object.
-            if (one.sqrMagnitude < 1600)
+            if (offset.sqrMagnitude < 1600)
                 stars.Add(i);
         }
         foreach (var one in starsPool)
@@ -128,7 +128,7 @@ public class StarMapState : SpaceStateController
         {
             foreach (var one in stars)
             {
-                starsPool.Add(new CashedStar() { id = one, used = true, collider = LoadStar(StarMap.Stars[one].position) });
+                starsPool.Add(new CachedStar() { id = one, used = true, collider = LoadStar(StarMap.Stars[one].position) });
             }
         }
     }
@@ -142,7 +142,7 @@ public class StarMapState : SpaceStateController
         return obj.GetComponent<SphereCollider>();
     }
 
-    class CashedStar
+    class CachedStar
     {
         public SphereCollider collider;
         public bool used;
@@ -254,7 +254,7 @@ public class StarMapState : SpaceStateController
         renderer.material = routeMaterial;
         renderer.SetPosition(0, start);
         renderer.SetPosition(1, end);
-        renderer.SetWidth(weight, weight);
+        renderer.SetWidth(routeWidth, routeWidth);
         // Positions are local to this transform, so moving the map object moves routes with it.
         renderer.useWorldSpace = false;
 
