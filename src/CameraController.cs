@@ -137,16 +137,16 @@ public class CameraController : MonoBehaviour
         selfTransform.localEulerAngles = new Vector3(needCameraAngles.y, needCameraAngles.x);
 
         // Изменение дистанции камеры
-        var mousScroll = Input.GetAxis("Mouse ScrollWheel");
+        var mouseScroll = Input.GetAxis("Mouse ScrollWheel");
         
-        if (mousScroll < 0)
+        if (mouseScroll < 0)
         {
             // One scroll step changes the zoom by 20%, e.g. 10 becomes 12 out or 8 in.
             needDistance *= 1.2f;
             needDistance = Mathf.Min(needDistance, maxDistance);
         }
 
-        if (mousScroll > 0)
+        if (mouseScroll > 0)
         {
             needDistance *= 0.8f;
             needDistance = Mathf.Max(needDistance, minDistance);

@@ -37,10 +37,10 @@ public class InterestPointController : MonoBehaviour {
 	
 		if (!Player.IsPointVisited(currentPoint.id)) {
 			if (currentPoint.visible == Player.info.scannerPower + 1) {
-				AnimateInterpolarion(0.5f, Color.gray);
+				AnimateInterpolation(0.5f, Color.gray);
 			}
 			if (currentPoint.visible <= Player.info.scannerPower || Player.IsPointDiscovered(currentPoint.id)) {
-				AnimateInterpolarion(1.0f, GetTypeColor(currentPoint.type));
+				AnimateInterpolation(1.0f, GetTypeColor(currentPoint.type));
 			}
 		}
 	}
@@ -48,10 +48,10 @@ public class InterestPointController : MonoBehaviour {
 	public void UpdateState() {
 		if (!Player.IsPointVisited(currentPoint.id)) {
 			if (currentPoint.visible == Player.info.scannerPower + 1) {
-				AnimateInterpolarion(0.5f, Color.gray);
+				AnimateInterpolation(0.5f, Color.gray);
 			}
 			if (currentPoint.visible <= Player.info.scannerPower || Player.IsPointDiscovered(currentPoint.id)) {
-				AnimateInterpolarion(1.0f, GetTypeColor(currentPoint.type));
+				AnimateInterpolation(1.0f, GetTypeColor(currentPoint.type));
 			}
 		}
 	}
@@ -73,7 +73,7 @@ public class InterestPointController : MonoBehaviour {
 		}
 	}
 	
-	void AnimateInterpolarion(float size, Color color, float time = 0.25f) {
+	void AnimateInterpolation(float size, Color color, float time = 0.25f) {
 		if (sprite != null) {
 			float startSize = sprite.transform.localScale.x;
 			Color startColor = sprite.color;
@@ -117,7 +117,7 @@ public class InterestPointController : MonoBehaviour {
 			break;
 		case PointType.activePoint: break;
 		}
-		AnimateInterpolarion(0.0f, GetTypeColor(currentPoint.type));
+		AnimateInterpolation(0.0f, GetTypeColor(currentPoint.type));
 		Destroy(gameObject, 0.5f);
 	}
 	

@@ -28,7 +28,7 @@ public class Player {
 		public int id = -1;
 		[XmlArray("planet")]
 		[XmlArrayItem("p")]
-		public List<VisitedPlanet> visitetPlanet;
+		public List<VisitedPlanet> visitedPlanets;
 	}
 	
 	const string playerSaveFile = "/player.xml";
@@ -88,8 +88,8 @@ public class Player {
 	
 	public static bool IsPlanetVisited(int planetId) {
 		VisitedStarSystem system = info.GetVisitedSystem(info.StarId);
-		if (system.visitetPlanet != null) {
-			foreach (VisitedPlanet p in system.visitetPlanet) {
+		if (system.visitedPlanets != null) {
+			foreach (VisitedPlanet p in system.visitedPlanets) {
 				if (planetId == p.id) {
 					return true;
 				}
@@ -101,19 +101,19 @@ public class Player {
 	
 	private VisitedPlanet GetVisitedPlanet(int planetId) {
 		VisitedStarSystem system = info.GetVisitedSystem(info.StarId);
-		if (system.visitetPlanet != null) {
-			foreach (VisitedPlanet p in system.visitetPlanet) {
+		if (system.visitedPlanets != null) {
+			foreach (VisitedPlanet p in system.visitedPlanets) {
 				if (planetId == p.id) {
 					return p;
 				}
 			}
 		} else {
-			system.visitetPlanet = new List<VisitedPlanet>();
+			system.visitedPlanets = new List<VisitedPlanet>();
 		}
 		
 		VisitedPlanet newPlanet = new VisitedPlanet();
 		newPlanet.id = planetId;
-		system.visitetPlanet.Add(newPlanet);
+		system.visitedPlanets.Add(newPlanet);
 		
 		return newPlanet;
 	}
@@ -214,11 +214,11 @@ public class Player {
 		string path = Application.persistentDataPath + fileName;
 		
 		XmlSerializer serializer = new XmlSerializer(typeof(Player));
-		System.Xml.XmlTextWriter textWritter = new System.Xml.XmlTextWriter(path, Encoding.UTF8);
-		textWritter.Formatting = System.Xml.Formatting.Indented;
-		textWritter.IndentChar = ' ';
+		System.Xml.XmlTextWriter textWriter = new System.Xml.XmlTextWriter(path, Encoding.UTF8);
+		textWriter.Formatting = System.Xml.Formatting.Indented;
+		textWriter.IndentChar = ' ';
 		
-		serializer.Serialize(textWritter, structure);
-		textWritter.Close();
+		serializer.Serialize(textWriter, structure);
+		textWriter.Close();
 	}
 }

@@ -18,11 +18,11 @@ public class StarMapUI : BaseUI
 	/// <summary>
 	/// Only toggles interactable. The button stays visible.
 	/// </summary>
-	public static void ShowHyperJumpButton(bool showHyperJympButton = true)
+	public static void ShowHyperJumpButton(bool showHyperJumpButton = true)
 	{
 		if (instance != null && instance.hyperJumpButton != null)
 		{
-			instance.hyperJumpButton.interactable = showHyperJympButton;
+			instance.hyperJumpButton.interactable = showHyperJumpButton;
 		}
 	}
 

@@ -121,23 +121,23 @@ public class TurretController : MonoBehaviour
     /// Tests whether the angle lies strictly between a and b, taking the wrapped side when the span
     /// is over 180 degrees.
     /// </summary>
-    static bool AngleBetween(float checkAnagle, float a, float b)
+    static bool AngleBetween(float checkAngle, float a, float b)
     {
         if (a > b)
         {
             if (a - b > 180)
             {
-                return !(checkAnagle < a && checkAnagle > b);
+                return !(checkAngle < a && checkAngle > b);
             }
-            return checkAnagle < a && checkAnagle > b;
+            return checkAngle < a && checkAngle > b;
         }
         else
         {
             if (b - a > 180)
             {
-                return !(checkAnagle < b && checkAnagle > a);
+                return !(checkAngle < b && checkAngle > a);
             }
-            return checkAnagle < b && checkAnagle > a;
+            return checkAngle < b && checkAngle > a;
         }
     }
 }
