@@ -96,7 +96,7 @@ public class PlanetarMesh : MonoBehaviour {
 	
 	}
 	
-	// The mesh, textures and materials made here are not freed with the object.
+	// The mesh, textures and materials made here are not freed with the object, so they are freed here.
 	void OnDestroy () {
 		Destroy (meshFilter.mesh);
 		foreach (Material material in meshRenderer.sharedMaterials) {
